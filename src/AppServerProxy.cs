@@ -320,6 +320,7 @@ namespace AppServerBridge
             // Replaces the channel without closing the old one; the cached login values survive
             // this.
             com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            ((ICommunicationObject)com).Faulted += OnChannelFaulted;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
