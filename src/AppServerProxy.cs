@@ -317,8 +317,12 @@ namespace AppServerBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the old one; the cached login values survive
-            // this.
+            // The old channel is aborted, as it may be broken, before it is replaced; the cached
+            // login values survive this.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
             ((ICommunicationObject)com).Faulted += OnChannelFaulted;
         }

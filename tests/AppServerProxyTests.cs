@@ -2,7 +2,9 @@ namespace AppServerBridge.Tests
 {
     using AppServer;
     using System;
+    using System.Linq;
     using System.Net;
+    using System.Net.NetworkInformation;
     using System.Net.Sockets;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
@@ -68,6 +70,8 @@ namespace AppServerBridge.Tests
             Assert.Equal(new object[] { "ana" }, datos);
             Assert.Equal(1, Entrar("mala", out datos, out error));
             Assert.Equal("Usuario o clave no validos", error);
+            // Each Set_Appserver lets go of the channel it replaces.
+            Assert.Single(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(), c => c.State == TcpState.Established && c.RemoteEndPoint.Port.ToString() == puerto);
         }
 
         [Fact]
