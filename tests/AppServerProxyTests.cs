@@ -2,7 +2,6 @@ namespace AppServerBridge.Tests
 {
     using AppServer;
     using System;
-    using System.Linq;
     using System.Net;
     using System.Net.NetworkInformation;
     using System.Net.Sockets;
