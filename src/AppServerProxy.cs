@@ -31,8 +31,8 @@ namespace AppServerBridge
         /// Endpoint arguments kept from the last Set_Appserver so a new channel can be built with
         /// the same values.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         // "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -304,7 +304,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer() 
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A result of 1 counts as login failure. A transport failure inside ProgramLogin
             // returns 0, so it does not stop the retry.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -313,17 +313,17 @@ namespace AppServerBridge
             }
         }
         
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The old channel is aborted, as it may be broken, before it is replaced; the cached
             // login values survive this.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IAppServerService>(host, port).Channel;
             ((ICommunicationObject)com).Faulted += OnChannelFaulted;
         }
 
