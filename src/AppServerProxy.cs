@@ -111,7 +111,7 @@ namespace AppServerBridge
             object[] parameters;
             // The contract takes object[], so a scalar value is wrapped in a one-element array,
             // e.g. 5 becomes { 5 }.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 parameters = (object[])Params;
             }
@@ -494,8 +494,7 @@ namespace AppServerBridge
             try
             {
                 var pDatos = (object[])pDataIN;
-                var result = com.GenerarRMT(pDatos);
-                return result;
+                return com.GenerarRMT(pDatos);
             }
             catch (FaultException ex)
             {
