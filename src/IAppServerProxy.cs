@@ -1,6 +1,5 @@
 namespace AppServerBridge
 {
-    using Midas;
     using System;
     using System.Runtime.InteropServices;
 
